@@ -419,6 +419,7 @@ namespace LANROTEC.Install
                 // WRITE registry
                 string exe_path = System.IO.Path.Combine(str, item.Exe);
                 string exe_version = FileVersionInfo.GetVersionInfo(exe_path).FileVersion;
+                item.Version = exe_version;
 
                 WriteInfo(item);
                 Progress = Progress + (double)1 / sum *0.25;
@@ -507,6 +508,7 @@ namespace LANROTEC.Install
                 // WRITE registry
                 string exe_path = Path.Combine(str, item.Exe);
                 string exe_version = FileVersionInfo.GetVersionInfo(exe_path).FileVersion;
+                item.Version = exe_version;
                 
                 WriteInfo(item);
                 Progress = Progress + (double)1 / sum * 0.1;
@@ -625,6 +627,7 @@ namespace LANROTEC.Install
                 // WRITE registry
                 string exe_path = Path.Combine(str, item.Exe);
                 string exe_version = FileVersionInfo.GetVersionInfo(exe_path).FileVersion;
+                item.Version = exe_version;
 
 
                 WriteInfo(item);
