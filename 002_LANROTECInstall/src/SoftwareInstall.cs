@@ -24,7 +24,7 @@ namespace LANROTEC.Install
         public System.Collections.Generic.List<SoftwareItem> mSoftwaresToInstall;
         public System.Collections.Generic.List<SoftwareItem> mSoftwaresHasInstalled;
 
-        Thread t;
+        protected Thread t;
 
         public SoftwareInstall()
         {

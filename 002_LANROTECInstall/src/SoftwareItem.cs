@@ -76,6 +76,15 @@ namespace LANROTEC.Install
 			get;
 			set;
 		}
+		/// <summary>
+		/// The package's exe has another version than the installed one.
+		/// </summary>
+		[XmlIgnore]
+		public bool NeedToUpdate
+		{
+			get;
+			set;
+		}
 
 		public SoftwareItem Clone()
 		{

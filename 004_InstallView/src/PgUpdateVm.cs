@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight;
 using Install.Core;
-using Install.Core.Annotations;
 using Newtonsoft.Json;
 using PropertyChanged;
 using System;
@@ -13,6 +12,7 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
 using Install.Core.Common;
+using LANROTEC.Install;
 
 namespace Install.View {
     /// <summary>
@@ -139,8 +139,7 @@ namespace Install.View {
         }
 
         private void New() {
-            var pgInstall = new PgInstall();
-            pgInstall.Init();
+            var pgInstall = new Page_Install();
             App.Resolve<NavigationService>().Navigate(pgInstall);
         }
 
@@ -149,7 +148,7 @@ namespace Install.View {
             // both for Count and inside the wizard call.
             var items = from item in Items
                         where item.IsSelected
-                        select item.Item as InstallInfo;
+                        select item.Item as SoftwareItem;
             // With nothing ticked, it shows an error and stays on this page.
             if(items.Count() == 0) {
                 MessageBox.Show("没有任何一个被选择", "异常", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -158,8 +157,7 @@ namespace Install.View {
 
             // Navigation happens before the operation is awaited, so the progress page is up while
             // the work runs.
-            var pgProgress = new PgProgress();
-            pgProgress.Init();
+            var pgProgress = new Page_Progress();
             App.Resolve<NavigationService>().Navigate(pgProgress);
 
             // Any other Option value leaves the progress page shown with nothing started.
