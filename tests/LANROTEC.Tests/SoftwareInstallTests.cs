@@ -46,6 +46,11 @@ namespace LANROTEC.Tests
                     File.Delete(Path.Combine(desktop, name + ".lnk"));
                 }
             }
+            using (RegistryKey solteTra = Registry.CurrentUser.OpenSubKey("Software\\SolteTra"))
+            {
+                if (solteTra != null && solteTra.SubKeyCount == 0)
+                    Registry.CurrentUser.DeleteSubKey("Software\\SolteTra");
+            }
             Directory.Delete(root, true);
         }
 
