@@ -23,16 +23,16 @@ namespace LANROTEC.AppHelper
 
             Process[] processArray = Process.GetProcesses();
             //拿到相同的进程
-            IEnumerable<Process> query = from p in processArray
+            IEnumerable<Process> query = (from p in processArray
                                          where p.ProcessName == process.ProcessName && p.Id != process.Id && p.MainModule.FileName == process.MainModule.FileName
-                                         select p;
+                                         select p).ToList();
             if (query.Count() >= 1)// 进程存在
             {
                 MessageBoxResult result = MessageBox.Show(processName + "已经运行， 是否关闭正在运行的，然后重启新的？", "警告", MessageBoxButton.YesNo, MessageBoxImage.Warning, MessageBoxResult.No);
                 if (result == MessageBoxResult.Yes)
                 {
-                    // The query is re-run on every Count and ElementAt, so each step lists the
-                    // processes again.
+                    // The copies are listed once, so one that exits when killed does not shift the
+                    // rest.
                     for (int i = 0; i < query.Count(); i++)
                     {
                         Process p = query.ElementAt(i);

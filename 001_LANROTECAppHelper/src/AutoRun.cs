@@ -22,10 +22,8 @@ namespace LANROTEC.AppHelper
             RegistryKey HKLM = Registry.LocalMachine;
             try
             {
-                // Opening with FullControl can throw without write rights on the key; the catch
-                // then leaves the result false.
-                RegistryKey Run = HKLM.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run",
-                    RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
+                // Opened read-only, so reading needs no write rights on the key.
+                RegistryKey Run = HKLM.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run");
                 // Only the presence of a value named after the process counts; its path is not
                 // compared with the current executable.
                 object obj = Run.GetValue(name);
@@ -73,8 +71,7 @@ namespace LANROTEC.AppHelper
             string name = Process.GetCurrentProcess().ProcessName;
             List<string> l = new List<string>();
             RegistryKey HKLM = Registry.LocalMachine;
-            RegistryKey Run = HKLM.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run",
-                RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
+            RegistryKey Run = HKLM.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run");
             string[] ss = Run.GetValueNames();
             for (int i = 0; i < ss.Count(); i++)
             {

@@ -32,8 +32,10 @@ namespace LANROTEC.Install
             if (parameterString == null)
                 return DependencyProperty.UnsetValue;
 
-            // Returns the parameter's member whatever the incoming bool is, so unchecking also
-            // writes this member back.
+            // Only a checked button writes its member back; unchecking leaves the value alone.
+            if ((bool)value == false)
+                return Binding.DoNothing;
+
             return Enum.Parse(targetType, parameterString, true);
         }
     }

@@ -18,7 +18,7 @@ namespace LANROTEC.Install
     public class SoftwareInstall : System.ComponentModel.INotifyPropertyChanged
     {
         const string StartUpDir = @"C:\ProgramData\Microsoft\Windows\Start Menu\Programs\StartUp";
-        const string UserStartUpDir = @"C:\Users\Administrator\AppData\Roaming\Microsoft\Windows\Start Menu\Programs\Startup";
+        static readonly string UserStartUpDir = Environment.GetFolderPath(Environment.SpecialFolder.Startup);
 
         public SoftwareCollection mSoftwares;
         public System.Collections.Generic.List<SoftwareItem> mSoftwaresToInstall;
@@ -86,6 +86,7 @@ namespace LANROTEC.Install
                 item.ExePath = key.GetValue("ExePath") as string;
                 item.InstallPath = key.GetValue("InstallPath") as string;
                 item.Version = key.GetValue("Version") as string;
+                key.Close();
 
                 // An item counts as installed only if its key has an InstallPath and that folder
                 // still exists. A key pointing at a deleted folder is ignored, so the package is
@@ -134,8 +135,9 @@ namespace LANROTEC.Install
                     //hardcode install path
 
                     string exe_path = System.IO.Path.Combine(str, i.Exe);
-                    // FileVersionInfo.GetVersionInfo throws FileNotFoundException when the folder
-                    // exists but the exe in it does not.
+                    // A folder without its exe is not an install, so the package is offered again.
+                    if (!File.Exists(exe_path))
+                        continue;
                     string exe_version = FileVersionInfo.GetVersionInfo(exe_path).FileVersion;
 
                     item.KeyName = i.GetExeKeyName();
@@ -268,7 +270,16 @@ namespace LANROTEC.Install
 
                 NotifyDebugEvent(string.Format("删除 {0} 硬盘数据", item.Name));
                 // DEL dir
-                System.IO.Directory.Delete(item.InstallPath, true);
+                try
+                {
+                    System.IO.Directory.Delete(item.InstallPath, true);
+                }
+                catch (Exception e)
+                {
+                    NotifyDebugEvent(e.ToString());
+                    NotifyDebugEvent(string.Format("文件删除失败， 请先关闭正在执行的程序，再重试。"));
+                    return;
+                }
                 Progress = Progress + (double)1 / sum * 0.7;
 
                 NotifyDebugEvent(string.Format("删除 {0} 注册表信息", item.Name));
@@ -300,7 +311,7 @@ namespace LANROTEC.Install
 
                     //userstartupdir
                     {
-                        NotifyDebugEvent(@"删除 C:\Users\Administrator\AppData\Roaming\Microsoft\Windows\Start Menu\Programs\Startup\" + item.Name + ".lnk");
+                        NotifyDebugEvent("删除 " + UserStartUpDir + "\\" + item.Name + ".lnk");
                         ShortcutCreator.DelShortcut(UserStartUpDir, item.ExePath);
                     }
                 }
@@ -460,7 +471,7 @@ namespace LANROTEC.Install
 
                     //userstartupdir
                     {
-                        NotifyDebugEvent(@"删除 C:\Users\Administrator\AppData\Roaming\Microsoft\Windows\Start Menu\Programs\Startup\" + item.Name + ".lnk");
+                        NotifyDebugEvent("删除 " + UserStartUpDir + "\\" + item.Name + ".lnk");
                         ShortcutCreator.DelShortcut(UserStartUpDir, item.ExePath);
                     }
                 }
@@ -545,7 +556,7 @@ namespace LANROTEC.Install
 
                     //userstartupdir
                     {
-                        NotifyDebugEvent(@"删除 C:\Users\Administrator\AppData\Roaming\Microsoft\Windows\Start Menu\Programs\Startup\" + item.Name + ".lnk");
+                        NotifyDebugEvent("删除 " + UserStartUpDir + "\\" + item.Name + ".lnk");
                         ShortcutCreator.DelShortcut(UserStartUpDir, item.ExePath);
                     }
                 }
@@ -665,7 +676,7 @@ namespace LANROTEC.Install
 
                     //userstartupdir
                     {
-                        NotifyDebugEvent(@"删除 C:\Users\Administrator\AppData\Roaming\Microsoft\Windows\Start Menu\Programs\Startup\" + item.Name + ".lnk");
+                        NotifyDebugEvent("删除 " + UserStartUpDir + "\\" + item.Name + ".lnk");
                         ShortcutCreator.DelShortcut(UserStartUpDir, item.ExePath);
                     }
                 }

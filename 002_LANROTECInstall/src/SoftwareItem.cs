@@ -90,6 +90,7 @@ namespace LANROTEC.Install
 		{
 			SoftwareItem si = new SoftwareItem();
 			si.Selected = Selected;
+			si.HasInstallPackage = HasInstallPackage;
 			si.IsAutoRun = IsAutoRun;
 			si.Name = Name;
 			si.Path = Path;

@@ -140,6 +140,7 @@ namespace LANROTEC.Tests
             Assert.False(installed.IsAutoRun);
             // The third program has no package, so only the second is offered.
             Assert.Equal(new[] { Names[1] }, install.mSoftwaresToInstall.Select(i => i.Name));
+            Assert.True(install.mSoftwaresToInstall[0].HasInstallPackage);
         }
 
         [Fact]
@@ -236,6 +237,25 @@ namespace LANROTEC.Tests
         }
 
         [Fact]
+        public void Remove_whose_folder_cannot_be_deleted_says_so_and_stops()
+        {
+            string dir = Installed(Names[0], true);
+            WriteXml();
+            SoftwareInstall install = Start();
+            install.mSoftwaresHasInstalled[0].Selected = true;
+            ManualResetEvent said = new ManualResetEvent(false);
+            install.DebugEvent += msg => { if (msg.Contains("删除失败")) said.Set(); };
+            Directory.Delete(dir, true);
+
+            install.Remove();
+
+            Assert.True(said.WaitOne(30000));
+            Thread.Sleep(500);
+            Assert.Equal(0.0, install.Progress);
+            Assert.Equal(dir, Record(Names[0], "InstallPath"));
+        }
+
+        [Fact]
         public void A_record_whose_folder_is_gone_is_not_installed()
         {
             Package(Names[0], ExeNew);
@@ -254,6 +274,8 @@ namespace LANROTEC.Tests
         public void Without_any_record_the_disk_scan_finds_installs_marks_them_Old_and_reads_the_exe_version()
         {
             string dir = Installed(Names[0], false);
+            // A folder without its exe is no install, and does not stop the scan.
+            Directory.CreateDirectory(Path.Combine(apps, Names[1]));
             WriteXml();
 
             SoftwareItem item = Start().mSoftwaresHasInstalled.Single();
