@@ -253,7 +253,7 @@ namespace LANROTEC.Install
 
         void remove_poll()
         {
-            Progress = (double)0;
+            Progress = 0;
 
             Thread.Sleep(1000);
 
@@ -332,7 +332,7 @@ namespace LANROTEC.Install
         }
         void install_poll()
         {
-            Progress = (double)0;
+            Progress = 0;
 
             Thread.Sleep(1000);
 
@@ -409,7 +409,7 @@ namespace LANROTEC.Install
         /// </summary>
         void autorun_poll()
         {
-            Progress = (double)0;
+            Progress = 0;
 
             Thread.Sleep(1000);
 
@@ -488,7 +488,7 @@ namespace LANROTEC.Install
         /// </summary>
         void redo_poll()
         {
-            Progress = (double)0;
+            Progress = 0;
 
             Thread.Sleep(1000);
 
@@ -575,7 +575,7 @@ namespace LANROTEC.Install
         /// </summary>
         void update_poll()
         {
-            Progress = (double)0;
+            Progress = 0;
 
             Thread.Sleep(1000);
 
