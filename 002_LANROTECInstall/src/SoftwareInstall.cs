@@ -731,14 +731,14 @@ namespace LANROTEC.Install
             }
 
             string[] files = Directory.GetFiles(fromDir);
-            foreach (string formFileName in files)
+            foreach (string fromFileName in files)
             {
-                string fileName = Path.GetFileName(formFileName);
+                string fileName = Path.GetFileName(fromFileName);
                 string toFileName = Path.Combine(toDir, fileName);
 
                 try
                 {
-                    File.Copy(formFileName, toFileName, true);
+                    File.Copy(fromFileName, toFileName, true);
                 }
                 catch (Exception e) 
                 {
@@ -771,18 +771,18 @@ namespace LANROTEC.Install
 
           {
                 string[] files = Directory.GetFiles(fromDir);
-                foreach (string formFileName in files)
+                foreach (string fromFileName in files)
                 {
-                    if (formFileName.EndsWith(".dll") ||
-                        formFileName.EndsWith(".exe"))
+                    if (fromFileName.EndsWith(".dll") ||
+                        fromFileName.EndsWith(".exe"))
                     {
-                        string fileName = Path.GetFileName(formFileName);
+                        string fileName = Path.GetFileName(fromFileName);
                         string toFileName = Path.Combine(toDir, fileName);
 
                      
                         try
                         {
-                            File.Copy(formFileName, toFileName, true);
+                            File.Copy(fromFileName, toFileName, true);
                         }
                         catch (Exception e)
                         {
