@@ -305,7 +305,7 @@ namespace LANROTEC.Install
                 {
                     //startupdir
                     {
-                        NotifyDebugEvent(@"删除 C:\ProgramData\Microsoft\Windows\Start Menu\Programs\StartUp\" + item.Name + ".lnk");
+                        NotifyDebugEvent("删除 " + StartUpDir + "\\" + item.Name + ".lnk");
                         ShortcutCreator.DelShortcut(StartUpDir, item.ExePath);
                     }
 
@@ -465,7 +465,7 @@ namespace LANROTEC.Install
                 {
                     //startupdir
                     {
-                        NotifyDebugEvent(@"删除 C:\ProgramData\Microsoft\Windows\Start Menu\Programs\StartUp\" + item.Name + ".lnk");
+                        NotifyDebugEvent("删除 " + StartUpDir + "\\" + item.Name + ".lnk");
                         ShortcutCreator.DelShortcut(StartUpDir, item.ExePath);
                     }
 
@@ -550,7 +550,7 @@ namespace LANROTEC.Install
                 {
                     //startupdir
                     { 
-                        NotifyDebugEvent(@"删除 C:\ProgramData\Microsoft\Windows\Start Menu\Programs\StartUp\" + item.Name + ".lnk");
+                        NotifyDebugEvent("删除 " + StartUpDir + "\\" + item.Name + ".lnk");
                         ShortcutCreator.DelShortcut(StartUpDir, item.ExePath);
                     }
 
@@ -670,7 +670,7 @@ namespace LANROTEC.Install
                 {
                     //startupdir
                     {
-                        NotifyDebugEvent(@"删除 C:\ProgramData\Microsoft\Windows\Start Menu\Programs\StartUp\" + item.Name + ".lnk");
+                        NotifyDebugEvent("删除 " + StartUpDir + "\\" + item.Name + ".lnk");
                         ShortcutCreator.DelShortcut(StartUpDir,item.ExePath);
                     }
 
