@@ -17,7 +17,6 @@ namespace LANROTEC.AppHelper
         public static bool IsAutoRun()
         {
             bool autoRun = false;
-            string path = Process.GetCurrentProcess().MainModule.FileName;
             string name = Process.GetCurrentProcess().ProcessName;
             RegistryKey HKLM = Registry.LocalMachine;
             try
@@ -67,8 +66,6 @@ namespace LANROTEC.AppHelper
         /// </summary>
         public static List<string> Show()
         {
-            string path = Process.GetCurrentProcess().MainModule.FileName;
-            string name = Process.GetCurrentProcess().ProcessName;
             List<string> l = new List<string>();
             RegistryKey HKLM = Registry.LocalMachine;
             RegistryKey Run = HKLM.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run");
